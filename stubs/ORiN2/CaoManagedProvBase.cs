@@ -1,8 +1,10 @@
 // Stand-in for the CAO engine's managed provider base library (ORiN2.ManagedCaoProvBase): the base
 // classes the provider derives from, with the members it overrides, and the calls the engine makes
-// on a controller (Connect, Disconnect, AddVariable). The CAO engine itself is not rebuilt.
+// on a controller (Connect, Disconnect, AddVariable), and the registration of its ProgId. The CAO
+// engine itself is not rebuilt.
 using System;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace ORiN2.ManagedCaoProvBase
 {
@@ -81,14 +83,56 @@ namespace ORiN2.ManagedCaoProvBase
             return variable;
         }
 
+        /// <summary>
+        /// Registers the type as a local server: HKEY_CLASSES_ROOT\CLSID\{GUID} with the
+        /// description, its ProgId and the assembly's file, and HKEY_CLASSES_ROOT\progId with the
+        /// description and the CLSID.
+        /// </summary>
         protected static void RegasmRegisterLocalServer(Type type, string progId, string description)
         {
-            throw new NotImplementedException();
+            string clsid = GetClsid(type);
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"CLSID\" + clsid))
+            {
+                key.SetValue("", description);
+                SetSubKeyValue(key, "ProgId", progId);
+                SetSubKeyValue(key, "LocalServer32", type.Assembly.Location);
+            }
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(progId))
+            {
+                key.SetValue("", description);
+                SetSubKeyValue(key, "CLSID", clsid);
+            }
         }
 
+        /// <summary>
+        /// Removes the keys RegasmRegisterLocalServer made, finding the ProgId under the CLSID
+        /// key; what is not registered is left as it is.
+        /// </summary>
         protected static void RegasmUnregisterLocalServer(Type type)
         {
-            throw new NotImplementedException();
+            string clsidKeyName = @"CLSID\" + GetClsid(type);
+            using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(clsidKeyName + @"\ProgId"))
+            {
+                string progId = (key == null) ? null : key.GetValue("") as string;
+                if (!string.IsNullOrEmpty(progId))
+                {
+                    Registry.ClassesRoot.DeleteSubKeyTree(progId, false);
+                }
+            }
+            Registry.ClassesRoot.DeleteSubKeyTree(clsidKeyName, false);
+        }
+
+        private static string GetClsid(Type type)
+        {
+            return type.GUID.ToString("B").ToUpperInvariant();
+        }
+
+        private static void SetSubKeyValue(RegistryKey key, string name, string value)
+        {
+            using (RegistryKey subKey = key.CreateSubKey(name))
+            {
+                subKey.SetValue("", value);
+            }
         }
 
         protected abstract void FinalConnect(string bstrName, string bstrOption);
