@@ -161,9 +161,8 @@ namespace CaoProv.SIEMENS.S7NetPlus
             switch (info.ParentObject)
             {
                 case ParentObjectType.Controller:
-                    // Matching is on the name as given, not on the upper-cased copy, so case must
-                    // match exactly.
-                    switch (info.Name)
+                    // Matching is on the upper-cased copy of the name, so case does not matter.
+                    switch (name)
                     {
                         case "@MAKER_NAME":
                             res = "SIEMENS";

@@ -162,6 +162,8 @@ namespace CaoProv.SIEMENS.S7NetPlus.Tests
             Assert.Equal("SIEMENS", controller.AddVariable("@MAKER_NAME", "").Value);
             CaoManagedProvVariableBase version = controller.AddVariable("@VERSION", "");
             Assert.Equal(typeof(CaoManagedProvController).Assembly.GetName().Version.ToString(), version.Value);
+            Assert.Equal(version.Value, controller.AddVariable("@version", "").Value);
+            Assert.Equal("SIEMENS", controller.AddVariable("@Maker_Name", "").Value);
             Assert.Throws<ArgumentException>(() => controller.AddVariable("@FOO", ""));
             Assert.Throws<NotImplementedException>(() => version.Value = "2.0");
         }
