@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO.Ports;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -497,9 +498,8 @@ namespace CaoProv.SIEMENS.S7NetPlus.ConnOptionParser
                 if (!string.IsNullOrEmpty(tmpStopBits))
                 {
                     double tmpNum3;
-                    // double.TryParse uses the current culture, so where the decimal mark is a
-                    // comma, "1.5" may not parse as one and a half.
-                    if (!double.TryParse(tmpStopBits, out tmpNum3))
+                    // The regex takes a period as the decimal mark, so parse with the invariant culture.
+                    if (!double.TryParse(tmpStopBits, NumberStyles.Float, CultureInfo.InvariantCulture, out tmpNum3))
                     {
                         // ここに来ることはないはず・・・
                         throw new AggregateException();

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO.Ports;
+using System.Threading;
 using System.Net;
 using System.Runtime.InteropServices;
 using CaoProv.SIEMENS.S7NetPlus.ConnOptionParser;
@@ -52,6 +54,22 @@ namespace CaoProv.SIEMENS.S7NetPlus.Tests
             Assert.Equal(7, com.DataBits);
             Assert.Equal(StopBits.OnePointFive, com.StopBits);
             Assert.Equal(Handshake.RequestToSend, com.Flow);
+        }
+
+        [Fact]
+        public void SerialForm_ReadsOneAndAHalfStopBitsWhereTheDecimalMarkIsAComma()
+        {
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ParamConnCom com = Assert.IsType<ParamConnCom>(ConnOptParser.GetConnectOption("Conn=com:3:9600:e:7:1.5:2"));
+                Assert.Equal(StopBits.OnePointFive, com.StopBits);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Theory]
