@@ -1,8 +1,8 @@
 using System.Globalization;
 using System.IO.Ports;
-using System.Threading;
 using System.Net;
 using System.Runtime.InteropServices;
+using System.Threading;
 using CaoProv.SIEMENS.S7NetPlus.ConnOptionParser;
 using Xunit;
 
