@@ -11,9 +11,6 @@ namespace CaoProv.SIEMENS.S7NetPlus
     /// name is a user variable that maps to controller memory through the parsed options.
     /// </summary>
     [Serializable, ComVisible(false)]
-    /// <summary>
-    /// CaoManagedProvVariableクラス
-    /// </summary>
     public class CaoManagedProvVariable :CaoManagedProvVariableBase
     {
 
@@ -208,7 +205,6 @@ namespace CaoProv.SIEMENS.S7NetPlus
         private object GetUserVariableValue()
         {
             UserVariableInfo info = GetUserVariableInfo();
-            string name = info.Name.ToUpper();
             bool isNG = false;
             object res = null;
 
@@ -246,7 +242,6 @@ namespace CaoProv.SIEMENS.S7NetPlus
         private void PutSystemVariableValue(object value)
         {
             SystemVariableInfo info = GetSystemVariableInfo();
-            string name = info.Name.ToUpper();
             bool isNG = false;
 
             switch (info.ParentObject)
@@ -282,7 +277,6 @@ namespace CaoProv.SIEMENS.S7NetPlus
         private void PutUserVariableValue(object value)
         {
             UserVariableInfo info = GetUserVariableInfo();
-            string name = info.Name.ToUpper();
             bool isNG = false;
 
             switch (info.ParentObject)
