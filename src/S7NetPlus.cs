@@ -137,13 +137,12 @@ namespace CaoProv.SIEMENS.S7NetPlus
 
             public override void PutImpl(Plc plc, DataType dt, int db, int address, int elem, byte bitAddr, Array value)
             {
-                Array v = value;
                 T[] array = new T[elem];
                 for (int i = 0; i < elem; ++i)
                 {
                     // Convert.ChangeType throws when a value cannot be converted or overflows T,
                     // so an oversized value fails before anything is written.
-                    array[i] = (T)Convert.ChangeType(v.GetValue(i), typeof(T));
+                    array[i] = (T)Convert.ChangeType(value.GetValue(i), typeof(T));
                 }
                 byte[] data = new byte[elem * DATA_SIZE];
                 Buffer.BlockCopy(array, 0, data, 0, data.Length);
@@ -192,7 +191,7 @@ namespace CaoProv.SIEMENS.S7NetPlus
                 {
                     // Bool値以外にすると検証エラーになるので…
                     bool boolValue = Convert.ToBoolean(value.GetValue(0));
-                    plc.Write(dt, db, address, boolValue, (int)bitAddr);
+                    plc.Write(dt, db, address, boolValue, bitAddr);
                     return;
                 }
                 int totalBits = elem + bitAddr;
@@ -309,7 +308,7 @@ namespace CaoProv.SIEMENS.S7NetPlus
                     throw new IndexOutOfRangeException();
                 }
                 // Each character takes 2 bytes after the 4-byte header.
-                byte[] strStream = plc.ReadBytes(dt, db, ((int)address + 4), (strLength[0] * 2));
+                byte[] strStream = plc.ReadBytes(dt, db, (address + 4), (strLength[0] * 2));
                 string result = TrimNullString((Encoding.BigEndianUnicode.GetString(strStream)));
                 return new string[] { result };
             }
@@ -347,7 +346,7 @@ namespace CaoProv.SIEMENS.S7NetPlus
 
                 // Writes the current length and the text after the 2-byte maximum-length word,
                 // leaving the maximum intact.
-                plc.WriteBytes(dt, db, ((int)address + 2), result.ToArray());
+                plc.WriteBytes(dt, db, (address + 2), result.ToArray());
 
                 return;
             }
@@ -583,15 +582,15 @@ namespace CaoProv.SIEMENS.S7NetPlus
         /// <returns>指定の変数値の型変換実施結果</returns>
         private static BaseValueAccessor GetAccessor(VariableData variable)
         {
-            BaseValueAccessor variableData = null;
+            BaseValueAccessor accessor = null;
             // Counter and timer areas use their own read-only accessors whatever ValueType says.
             if (variable.DataType == DataType.Counter )
             {
-                variableData = new CounterAccessor();
+                accessor = new CounterAccessor();
             }
             else if ( variable.DataType == DataType.Timer)
             {
-                variableData = new TimerAccessor();
+                accessor = new TimerAccessor();
             }
             else
             {
@@ -599,9 +598,9 @@ namespace CaoProv.SIEMENS.S7NetPlus
                 {
                     throw new ArgumentException("Invalid S7ValueType");
                 }
-                variableData = _valueTypeMap[variable.ValueType];
+                accessor = _valueTypeMap[variable.ValueType];
             }
-            return variableData;
+            return accessor;
         }
 
         /// <summary>
