@@ -264,23 +264,21 @@ namespace CaoProv.SIEMENS.S7NetPlus
             OptionStringParser strParser = new OptionStringParser(strOption);
 
             //コントローラ接続オプション文字列を解析
-            var tmp = ConnOptParser.GetConnectOption(strParser, (ConnOptionParser.ParamConn)null);
             // Only an Ethernet parameter set is accepted; any other result of the parser becomes
             // null and is rejected.
-            ParamConnEth ParamConn = tmp as ParamConnEth;
+            ParamConnEth paramConn = ConnOptParser.GetConnectOption(strParser, null) as ParamConnEth;
 
-            if (ParamConn == null)
+            if (paramConn == null)
             {
                 throw new System.ArgumentException("Invalid CONN option.");
             }
             // The CONN type must be ETH or TCP.
-            if (ParamConn.Type != ConnType.ETH && ParamConn.Type != ConnType.TCP)
+            if (paramConn.Type != ConnType.ETH && paramConn.Type != ConnType.TCP)
             {
                 throw new System.ArgumentException("Invalid CONN option.");
             }
 
-            string IpAddress = ParamConn.DestIP.ToString();
-            _stConnData.IpAddress = IpAddress;
+            _stConnData.IpAddress = paramConn.DestIP.ToString();
 
             //必須パラメータがなければ例外
             if (!strParser.ContainsKey("CPUType"))
