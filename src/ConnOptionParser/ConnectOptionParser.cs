@@ -24,7 +24,7 @@ namespace CaoProv.SIEMENS.S7NetPlus.ConnOptionParser
         private static readonly string STR_REGEX_IP = @"(\d{1,3})\.(\d{1,3})\.(\d{1,3})\.(\d{1,3})";
         private static readonly string STR_REGEX_NUM = @"\d+";
         private static readonly string STR_REGEX_FLOAT = @"([1-9]\d*|0)(\.\d+)?";
-        private static readonly string STR_REGEX_ETH = string.Format(@"^(?<Type>eth|tcp|udp):(?<DstAddr>{0})(:(?<DstPort>{1})(:(?<SrcAddr>{0})(:(?<SrdPort>{1}))?)?)?$", STR_REGEX_IP, STR_REGEX_NUM);
+        private static readonly string STR_REGEX_ETH = string.Format(@"^(?<Type>eth|tcp|udp):(?<DstAddr>{0})(:(?<DstPort>{1})(:(?<SrcAddr>{0})(:(?<SrcPort>{1}))?)?)?$", STR_REGEX_IP, STR_REGEX_NUM);
         /// <summary>
         /// Example: "com:3:9600:e:8:1:0". Parity, data bits and stop bits come as a group, and flow
         /// may follow only after them.
@@ -55,7 +55,7 @@ namespace CaoProv.SIEMENS.S7NetPlus.ConnOptionParser
         private static readonly uint PARAM_COM_PARITY = 0x04;
         private static readonly uint PARAM_COM_DATABIT = 0x08;
         private static readonly uint PARAM_COM_STOPBIT = 0x10;
-        private static readonly uint PARAM_COM_FLAW = 0x20;
+        private static readonly uint PARAM_COM_FLOW = 0x20;
 
         private static readonly uint PARAM_ETH_MASK = 0xFF00;
         private static readonly uint PARAM_ETH_DESTIP = 0x0100;
@@ -377,7 +377,7 @@ namespace CaoProv.SIEMENS.S7NetPlus.ConnOptionParser
                     flag |= PARAM_ETH_SRCIP;
                 }
 
-                string tmpSrcPort = m.Groups["SrdPort"].Value;
+                string tmpSrcPort = m.Groups["SrcPort"].Value;
                 if (!string.IsNullOrEmpty(tmpSrcPort))
                 {
                     int tmpNum;
@@ -538,7 +538,7 @@ namespace CaoProv.SIEMENS.S7NetPlus.ConnOptionParser
                     }
                     // The regex limits the value to 0-3, which covers every Handshake member.
                     tmpCom.Flow = (Handshake)tmpNum2;
-                    flag |= PARAM_COM_FLAW;
+                    flag |= PARAM_COM_FLOW;
                 }
 
                 return tmpCom;
